@@ -26,7 +26,7 @@ check "install: placeholder in the app folder" test -f "$app/QA-app/TeltaNor.exe
 check "install: shortcut names the executable" grep -qxF "$app/QA-app/TeltaNor.exe" "$HOME/Desktop/RD France GOLD (QA).lnk"
 touch "$app/QA-app/first"; mono "$exe" --install-qa; check "reinstall: exit 0" [ $? = 0 ]
 check "reinstall: app folder replaced" [ ! -e "$app/QA-app/first" ]
-check "reinstall: first copy in a backup folder" test -e "$app"/QA-backup-*/first
+check "reinstall: no old copy left" [ -z "$(ls -d "$app"/QA-backup-* 2>/dev/null)" ]
 rm -r "$HOME/Desktop"; touch "$HOME/Desktop" "$app/QA-app/second"
 mono "$exe" --install-qa; check "no desktop: exit 1" [ $? = 1 ]
 check "no desktop: copy before rolled back" test -e "$app/QA-app/second"
