@@ -46,7 +46,7 @@ class Setup {
    // The payload is checked before the existing install is touched.
    Extract(stage); if (!File.Exists(Path.Combine(stage, Exe))) throw new IOException("Incomplete payload");
    // The old copy is moved aside before the new one takes its place, so a failed move or a failed
-   // shortcut can restore it; after a successful swap it is deleted.
+   // shortcut can restore it.
    bool had = Directory.Exists(app); if (had) Directory.Move(app, backup);
    try { Directory.Move(stage, app); Shortcut(app); }
    catch { if (Directory.Exists(app)) Directory.Move(app, stage); if (had) Directory.Move(backup, app); throw; }
